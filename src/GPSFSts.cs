@@ -120,6 +120,7 @@ namespace GPSFStileserver
             {
                 HttpListenerContext context = _listener.GetContext();
                 ThreadPool.QueueUserWorkItem(ProcessRequest, context);
+                Application.DoEvents(); //lets a click on Stop be seen
             }
             Stop();
             StopServer.Checked = false;
