@@ -156,9 +156,12 @@ namespace GPSFStileserver
 				ThreadPool.QueueUserWorkItem(new WaitCallback(ProcessRequest), context);
 			}
 			Stop();
-			StopServer.Checked=false;
-			StopServer.Enabled=false;
-			StartServer.Enabled=true;
+			Invoke((MethodInvoker)delegate
+			{
+				StopServer.Checked=false;
+				StopServer.Enabled=false;
+				StartServer.Enabled=true;
+			});
 		}
 		
 		public void Stop()
@@ -171,7 +174,8 @@ namespace GPSFStileserver
 			StartServer.Enabled=false;
 			StopServer.Enabled=true;
 			Application.DoEvents();
-			Start();
+			//serve off the window's thread, so that the window takes input and closes
+			new Thread(Start){IsBackground=true}.Start();
 		}
 		
 		void ProcessRequest(object listenerContext)

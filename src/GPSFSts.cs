@@ -120,12 +120,14 @@ namespace GPSFStileserver
             {
                 HttpListenerContext context = _listener.GetContext();
                 ThreadPool.QueueUserWorkItem(ProcessRequest, context);
-                Application.DoEvents(); //lets a click on Stop be seen
             }
             Stop();
-            StopServer.Checked = false;
-            StopServer.Enabled = false;
-            StartServer.Enabled = true;
+            Invoke((MethodInvoker)delegate
+            {
+                StopServer.Checked = false;
+                StopServer.Enabled = false;
+                StartServer.Enabled = true;
+            });
         }
 
         public void Stop()
@@ -138,7 +140,7 @@ namespace GPSFStileserver
             StartServer.Enabled = false;
             StopServer.Enabled = true;
             Application.DoEvents();
-            Start();
+            new Thread(Start) { IsBackground = true }.Start(); //serves off the window's thread, so that the window takes input and closes
         }
 
         private void ProcessRequest(Object listenerContext) //takes GE request and returns kml or tile

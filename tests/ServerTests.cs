@@ -168,7 +168,7 @@ namespace GPSFStileserver.Tests
         [Fact]
         public void StopEndsTheServerAndStartServesAgain()
         {
-            window.Form.BeginInvoke((Action)(() => ((CheckBox)window.Form.Controls["StopServer"]).Checked = true));
+            window.OnWindow(() => ((CheckBox)window.Form.Controls["StopServer"]).Checked = true); //the window takes input while the server waits
             Get("/"); //the next request lets the server see the tick
             Assert.True(SpinWait.SpinUntil(() => window.OnWindow(() => window.Form.Controls["StartServer"].Enabled && !window.Form.Controls["StopServer"].Enabled && !((CheckBox)window.Form.Controls["StopServer"]).Checked), 10000));
             WebException refused = Assert.Throws<WebException>(() => Get("/"));
