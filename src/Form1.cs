@@ -188,60 +188,69 @@ namespace GPSFStileserver
 			int s=0;
 			int e=0;
 
-			//make sure ico files are not served up
-			if (qs.EndsWith(".ico"))
+			try
 			{
+				//make sure ico files are not served up
+				if (qs.EndsWith(".ico"))
+				{
+					context.Response.StatusCode=404;
+					buf0=Encoding.UTF8.GetBytes("no");
+				}
+				else if (qs=="/")
+				{
+					context.Response.StatusCode=200;
+					buf0=Encoding.UTF8.GetBytes(NFO);
+				}
+				else if (qs=="/index.kml")
+				{
+					context.Response.StatusCode=200;
+					buf0=Encoding.UTF8.GetBytes(INDEX);
+				}
+				else if (qs.EndsWith(".kml"))
+				{
+					//parse dir, z, x, y
+					s=1;
+					e=qs.IndexOf("/",s);
+					string dir=qs.Substring(s,e-s);
+					s=e+1;
+					e=qs.IndexOf("/",s);
+					int z=int.Parse(qs.Substring(s,e-s));
+					s=e+1;
+					e=qs.IndexOf("/",s);
+					int x=int.Parse(qs.Substring(s,e-s));
+					s=e+1;
+					e=qs.IndexOf(".",s);
+					int y=int.Parse(qs.Substring(s,e-s));
+				
+					context.Response.StatusCode=200;
+					string tile="http://127.0.0.1:8080"+qs.Replace(".kml","");
+					buf0=Encoding.UTF8.GetBytes(kml(dir,z,x,y,tile));
+				}
+				else
+				{
+					//parse dir, z, x, y
+					s=1;
+					e=qs.IndexOf("/",s);
+					string dir=qs.Substring(s,e-s);
+					s=e+1;
+					e=qs.IndexOf("/",s);
+					int z=int.Parse(qs.Substring(s,e-s));
+					s=e+1;
+					e=qs.IndexOf("/",s);
+					int x=int.Parse(qs.Substring(s,e-s));
+					s=e+1;
+					e=qs.Length;
+					int y=int.Parse(qs.Substring(s,e-s));
+				
+					context.Response.StatusCode=200;
+					buf0=tile(dir,z,x,y);
+				}
+			}
+			catch
+			{
+				//a path that names no tile
 				context.Response.StatusCode=404;
 				buf0=Encoding.UTF8.GetBytes("no");
-			}
-			else if (qs=="/")
-			{
-				context.Response.StatusCode=200;
-				buf0=Encoding.UTF8.GetBytes(NFO);
-			}
-			else if (qs=="/index.kml")
-			{
-				context.Response.StatusCode=200;
-				buf0=Encoding.UTF8.GetBytes(INDEX);
-			}
-			else if (qs.EndsWith(".kml"))
-			{
-				//parse dir, z, x, y
-				s=1;
-				e=qs.IndexOf("/",s);
-				string dir=qs.Substring(s,e-s);
-				s=e+1;
-				e=qs.IndexOf("/",s);
-				int z=int.Parse(qs.Substring(s,e-s));
-				s=e+1;
-				e=qs.IndexOf("/",s);
-				int x=int.Parse(qs.Substring(s,e-s));
-				s=e+1;
-				e=qs.IndexOf(".",s);
-				int y=int.Parse(qs.Substring(s,e-s));
-				
-				context.Response.StatusCode=200;
-				string tile="http://127.0.0.1:8080"+qs.Replace(".kml","");
-				buf0=Encoding.UTF8.GetBytes(kml(dir,z,x,y,tile));
-			}
-			else
-			{
-				//parse dir, z, x, y
-				s=1;
-				e=qs.IndexOf("/",s);
-				string dir=qs.Substring(s,e-s);
-				s=e+1;
-				e=qs.IndexOf("/",s);
-				int z=int.Parse(qs.Substring(s,e-s));
-				s=e+1;
-				e=qs.IndexOf("/",s);
-				int x=int.Parse(qs.Substring(s,e-s));
-				s=e+1;
-				e=qs.Length;
-				int y=int.Parse(qs.Substring(s,e-s));
-				
-				context.Response.StatusCode=200;
-				buf0=tile(dir,z,x,y);
 			}
 
 			context.Response.ContentLength64=buf0.Length;

@@ -149,55 +149,63 @@ namespace GPSFStileserver
             string request = context.Request.RawUrl;
             byte[] rtn;
             int start, next;
-            if (request.EndsWith(".ico")) //tell GE to ignore this default request
+            try
+            {
+                if (request.EndsWith(".ico")) //tell GE to ignore this default request
+                {
+                    context.Response.StatusCode = 404;
+                    rtn = UTF8Encoding.UTF8.GetBytes("no");
+                }
+                else if (request == "/")
+                {
+                    context.Response.StatusCode = 200;
+                    rtn = UTF8Encoding.UTF8.GetBytes(NFO);
+                }
+                else if (request == "/index.kml")
+                {
+                    context.Response.StatusCode = 200;
+                    rtn = UTF8Encoding.UTF8.GetBytes(INDEX);
+                }
+                else if (request.EndsWith(".kml"))
+                {
+                    start = 1; //get tileset directory
+                    next = request.IndexOf("/", start);
+                    string dir = request.Substring(start, next - start);
+                    start = next + 1; //get zoom level
+                    next = request.IndexOf("/", start);
+                    int zoom = int.Parse(request.Substring(start, next - start));
+                    start = next + 1; //get x value
+                    next = request.IndexOf("/", start);
+                    int x = int.Parse(request.Substring(start, next - start));
+                    start = next + 1; //get y value
+                    next = request.IndexOf(".", start);
+                    int y = int.Parse(request.Substring(start, next - start));
+                    context.Response.StatusCode = 200;
+                    string tile = Sport + request.Replace(".kml", "");
+                    rtn = UTF8Encoding.UTF8.GetBytes(kml(dir, zoom, x, y, tile));
+                }
+                else //if it does not end with ".kml" then it must be a tile request
+                {
+                    start = 1; //get tileset directory
+                    next = request.IndexOf("/", start);
+                    string dir = request.Substring(start, next - start);
+                    start = next + 1; //get zoom level
+                    next = request.IndexOf("/", start);
+                    int zoom = int.Parse(request.Substring(start, next - start));
+                    start = next + 1; //get x value
+                    next = request.IndexOf("/", start);
+                    int x = int.Parse(request.Substring(start, next - start));
+                    start = next + 1; //get y value
+                    next = request.Length;
+                    int y = int.Parse(request.Substring(start, next - start));
+                    context.Response.StatusCode = 200;
+                    rtn = tile(dir, zoom, x, y);
+                }
+            }
+            catch //a path that names no tile
             {
                 context.Response.StatusCode = 404;
                 rtn = UTF8Encoding.UTF8.GetBytes("no");
-            }
-            else if (request == "/")
-            {
-                context.Response.StatusCode = 200;
-                rtn = UTF8Encoding.UTF8.GetBytes(NFO);
-            }
-            else if (request == "/index.kml")
-            {
-                context.Response.StatusCode = 200;
-                rtn = UTF8Encoding.UTF8.GetBytes(INDEX);
-            }
-            else if (request.EndsWith(".kml"))
-            {
-                start = 1; //get tileset directory
-                next = request.IndexOf("/", start);
-                string dir = request.Substring(start, next - start);
-                start = next + 1; //get zoom level
-                next = request.IndexOf("/", start);
-                int zoom = int.Parse(request.Substring(start, next - start));
-                start = next + 1; //get x value
-                next = request.IndexOf("/", start);
-                int x = int.Parse(request.Substring(start, next - start));
-                start = next + 1; //get y value
-                next = request.IndexOf(".", start);
-                int y = int.Parse(request.Substring(start, next - start));
-                context.Response.StatusCode = 200;
-                string tile = Sport + request.Replace(".kml", "");
-                rtn = UTF8Encoding.UTF8.GetBytes(kml(dir, zoom, x, y, tile));
-            }
-            else //if it does not end with ".kml" then it must be a tile request
-            {
-                start = 1; //get tileset directory
-                next = request.IndexOf("/", start);
-                string dir = request.Substring(start, next - start);
-                start = next + 1; //get zoom level
-                next = request.IndexOf("/", start);
-                int zoom = int.Parse(request.Substring(start, next - start));
-                start = next + 1; //get x value
-                next = request.IndexOf("/", start);
-                int x = int.Parse(request.Substring(start, next - start));
-                start = next + 1; //get y value
-                next = request.Length;
-                int y = int.Parse(request.Substring(start, next - start));
-                context.Response.StatusCode = 200;
-                rtn = tile(dir, zoom, x, y);
             }
             context.Response.ContentLength64 = rtn.Length;
             try

@@ -160,9 +160,11 @@ namespace GPSFStileserver.Tests
         }
 
         [Fact]
-        public void IconsAreNotServed()
+        public void IconsAndPathsThatNameNoTileAreNotServed()
         {
             Assert.Equal("no", Text("/favicon.ico", HttpStatusCode.NotFound));
+            foreach (string none in new[] { "/robots.txt", "/demo%20set/10/x/4.kml", "/no%20set/10/8/4" }) //not a tile path, not a number, no such set
+                Assert.Equal("no", Text(none, HttpStatusCode.NotFound));
         }
 
         [Fact]
