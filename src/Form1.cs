@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Net;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 
 namespace GPSFStileserver
 {
@@ -301,8 +302,8 @@ namespace GPSFStileserver
 				retme+="<href>"+tile+"</href>\n";
 				retme+="</Icon>\n";
 				retme+="<LatLonBox>\n";
-				retme+="<north>"+north+"</north><south>"+south+"</south>\n";
-				retme+="<east>"+east+"</east><west>"+west+"</west>\n";
+				retme+="<north>"+north.ToString(CultureInfo.InvariantCulture)+"</north><south>"+south.ToString(CultureInfo.InvariantCulture)+"</south>\n";
+				retme+="<east>"+east.ToString(CultureInfo.InvariantCulture)+"</east><west>"+west.ToString(CultureInfo.InvariantCulture)+"</west>\n";
 				retme+="</LatLonBox>\n";
 				retme+="</GroundOverlay>";
 			}
@@ -337,8 +338,8 @@ namespace GPSFStileserver
 			retme+="<name>"+dir+"/"+z+"/"+x+"/"+y+".kml</name>\n";
 			retme+="<Region>\n";
 			retme+="<LatLonAltBox>\n";
-			retme+="<north>"+north+"</north><south>"+south+"</south>\n";
-			retme+="<east>"+east+"</east><west>"+west+"</west>\n";
+			retme+="<north>"+north.ToString(CultureInfo.InvariantCulture)+"</north><south>"+south.ToString(CultureInfo.InvariantCulture)+"</south>\n";
+			retme+="<east>"+east.ToString(CultureInfo.InvariantCulture)+"</east><west>"+west.ToString(CultureInfo.InvariantCulture)+"</west>\n";
 			retme+="<minAltitude>0.000000</minAltitude><maxAltitude>0.000000</maxAltitude>\n";
 			retme+="</LatLonAltBox>\n";
 			retme+="<Lod>\n";
@@ -381,8 +382,8 @@ namespace GPSFStileserver
 			
 			string retme="<Region>\n";
 			retme+="<LatLonAltBox>\n";
-			retme+="<north>"+north+"</north><south>"+south+"</south>\n";
-			retme+="<east>"+east+"</east><west>"+west+"</west>\n";
+			retme+="<north>"+north.ToString(CultureInfo.InvariantCulture)+"</north><south>"+south.ToString(CultureInfo.InvariantCulture)+"</south>\n";
+			retme+="<east>"+east.ToString(CultureInfo.InvariantCulture)+"</east><west>"+west.ToString(CultureInfo.InvariantCulture)+"</west>\n";
 			retme+="<minAltitude>0.000000</minAltitude><maxAltitude>0.000000</maxAltitude>\n";
 			retme+="</LatLonAltBox>\n";
 			retme+="<Lod>\n";

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Text;
 using System.Data;
 using System.IO;
+using System.Globalization;
 
 namespace GPSFStileserver
 {
@@ -243,8 +244,8 @@ namespace GPSFStileserver
                 kml = kml + "<href>" + tile + "</href>\n";
                 kml += "</Icon>\n";
                 kml += "<LatLonBox>\n"; //overlay image on map
-                kml = kml + "<north>" + north + "</north><south>" + south + "</south>\n";
-                kml = kml + "<east>" + east + "</east><west>" + west + "</west>\n";
+                kml = kml + "<north>" + north.ToString(CultureInfo.InvariantCulture) + "</north><south>" + south.ToString(CultureInfo.InvariantCulture) + "</south>\n";
+                kml = kml + "<east>" + east.ToString(CultureInfo.InvariantCulture) + "</east><west>" + west.ToString(CultureInfo.InvariantCulture) + "</west>\n";
                 kml += "</LatLonBox>\n";
                 kml += "</GroundOverlay>";
             }
@@ -270,8 +271,8 @@ namespace GPSFStileserver
             kml = kml + "<name>" + dir + "/" + z + "/" + x + "/" + y + ".kml</name>\n";
             kml += "<Region>\n";
             kml += "<LatLonAltBox>\n";
-            kml = kml + "<north>" + north + "</north><south>" + south + "</south>\n";
-            kml = kml + "<east>" + east + "</east><west>" + west + "</west>\n";
+            kml = kml + "<north>" + north.ToString(CultureInfo.InvariantCulture) + "</north><south>" + south.ToString(CultureInfo.InvariantCulture) + "</south>\n";
+            kml = kml + "<east>" + east.ToString(CultureInfo.InvariantCulture) + "</east><west>" + west.ToString(CultureInfo.InvariantCulture) + "</west>\n";
             kml += "<minAltitude>0.000000</minAltitude><maxAltitude>0.000000</maxAltitude>\n";
             kml += "</LatLonAltBox>\n";
             kml += "<Lod>\n";
@@ -304,8 +305,8 @@ namespace GPSFStileserver
             }
             string kml = "<Region>\n";
             kml += "<LatLonAltBox>\n";
-            kml = kml + "<north>" + north + "</north><south>" + south + "</south>\n";
-            kml = kml + "<east>" + east + "</east><west>" + west + "</west>\n";
+            kml = kml + "<north>" + north.ToString(CultureInfo.InvariantCulture) + "</north><south>" + south.ToString(CultureInfo.InvariantCulture) + "</south>\n";
+            kml = kml + "<east>" + east.ToString(CultureInfo.InvariantCulture) + "</east><west>" + west.ToString(CultureInfo.InvariantCulture) + "</west>\n";
             kml += "<minAltitude>0.000000</minAltitude><maxAltitude>0.000000</maxAltitude>\n";
             kml += "</LatLonAltBox>\n";
             kml += "<Lod>\n";

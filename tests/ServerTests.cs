@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -21,6 +22,7 @@ namespace GPSFStileserver.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "transparent.png"), Path.Combine(Folder, "transparent.png"));
             WriteTileset(set);
             Directory.SetCurrentDirectory(Folder);
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE"); //a culture that writes decimal commas
             Thread ui = new Thread(() => typeof(GPSFSts).Assembly.EntryPoint.Invoke(null, null));
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
