@@ -41,7 +41,7 @@ namespace GPSFStileserver
 			
 			//set up variables
 			NFO="There is a tileserver here, serving <LIST> at index.KML";
-			appdir="C:\\Documents and Settings\\Admin\\Desktop\\GPSFStileserver\\GPSFStileserver\\bin\\Debug\\";
+			appdir=Directory.GetCurrentDirectory()+"\\";
 			tiledir=appdir+"tilesets\\";
 
 			string ind="<kml>\n<Document>";
