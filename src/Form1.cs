@@ -118,7 +118,7 @@ namespace GPSFStileserver
 			//find max size
 			while (total<longsize)
 			{
-				total=Convert.ToInt32(TotalTiles(step));
+				total=TotalTiles(step);
 				step=step*2;
 				z=z+1;
 			}
@@ -439,7 +439,7 @@ namespace GPSFStileserver
 			longsize=Convert.ToInt32(inIDX.ReadInt64());
 
 			//read in rest of file
-			byte[] IDXba=inIDX.ReadBytes(8*(Convert.ToInt32(longsize)+1));
+			byte[] IDXba=inIDX.ReadBytes(8*(longsize+1));
 			
 			//return a transparent tile if the zoom is wrong
 			if (zoom<fzoom)
@@ -455,7 +455,7 @@ namespace GPSFStileserver
 			//work out the collection size
 			while (total<longsize)
 			{
-				total=Convert.ToInt32(TotalTiles(step));
+				total=TotalTiles(step);
 				
 				//reset things
 				step=step*2;

@@ -95,7 +95,7 @@ namespace GPSFStileserver
             int total_tiles = 0;
             while (total_tiles < IDXl) //find largest zoom level so that the top tile and all 4 tile top are included in the kml array
             {
-                total_tiles = System.Convert.ToInt32(TotalTiles(zfactor));
+                total_tiles = TotalTiles(zfactor);
                 zfactor *= 2;
                 zmax += 1;
             }
@@ -346,7 +346,7 @@ namespace GPSFStileserver
             zmax = System.Convert.ToInt32(BW.ReadInt64());
             tmplong = BW.ReadInt64();
             IDXl = System.Convert.ToInt32(BW.ReadInt64());
-            byte[] IDXb = BW.ReadBytes((8 * (System.Convert.ToInt32(IDXl) + 1)));
+            byte[] IDXb = BW.ReadBytes(8 * (IDXl + 1));
             if (zoom < zmax)
             {
                 BW.Close();
@@ -357,7 +357,7 @@ namespace GPSFStileserver
             int total_tiles = 0;
             while (total_tiles < IDXl)
             {
-                total_tiles = System.Convert.ToInt32(TotalTiles(zfactor));
+                total_tiles = TotalTiles(zfactor);
                 zfactor *= 2;
                 if (zoom > zmax)
                 {
