@@ -59,8 +59,8 @@ namespace GPSFStileserver
             {
                 dr["ord"] = ord;
                 ord++;
-                INDEX1 += DirectoryKML(System.Convert.ToString(dr["name"]));
-                NFO += "\n" + System.Convert.ToString(dr["name"]);
+                INDEX1 += DirectoryKML(Convert.ToString(dr["name"]));
+                NFO += "\n" + Convert.ToString(dr["name"]);
             }
             INDEX1 += "\n</Document>\n</kml>";
             INDEX = INDEX1;
@@ -85,11 +85,11 @@ namespace GPSFStileserver
             tmps = tmps + BW.ReadChar();
             tmps = tmps + BW.ReadChar();
             tmps = tmps + BW.ReadChar();
-            xmin = System.Convert.ToInt32(BW.ReadInt64());
-            ymax = System.Convert.ToInt32(BW.ReadInt64());
-            zmax = System.Convert.ToInt32(BW.ReadInt64());
+            xmin = Convert.ToInt32(BW.ReadInt64());
+            ymax = Convert.ToInt32(BW.ReadInt64());
+            zmax = Convert.ToInt32(BW.ReadInt64());
             tmplong = BW.ReadInt64();
-            IDXl = System.Convert.ToInt32(BW.ReadInt64());
+            IDXl = Convert.ToInt32(BW.ReadInt64());
             BW.Close();
             int zfactor = 1;
             int total_tiles = 0;
@@ -155,17 +155,17 @@ namespace GPSFStileserver
                 if (request.EndsWith(".ico")) //tell GE to ignore this default request
                 {
                     context.Response.StatusCode = 404;
-                    rtn = UTF8Encoding.UTF8.GetBytes("no");
+                    rtn = Encoding.UTF8.GetBytes("no");
                 }
                 else if (request == "/")
                 {
                     context.Response.StatusCode = 200;
-                    rtn = UTF8Encoding.UTF8.GetBytes(NFO);
+                    rtn = Encoding.UTF8.GetBytes(NFO);
                 }
                 else if (request == "/index.kml")
                 {
                     context.Response.StatusCode = 200;
-                    rtn = UTF8Encoding.UTF8.GetBytes(INDEX);
+                    rtn = Encoding.UTF8.GetBytes(INDEX);
                 }
                 else if (request.EndsWith(".kml"))
                 {
@@ -183,7 +183,7 @@ namespace GPSFStileserver
                     int y = int.Parse(request.Substring(start, next - start));
                     context.Response.StatusCode = 200;
                     string tile = Sport + request.Replace(".kml", "");
-                    rtn = UTF8Encoding.UTF8.GetBytes(kml(dir, zoom, x, y, tile));
+                    rtn = Encoding.UTF8.GetBytes(kml(dir, zoom, x, y, tile));
                 }
                 else //if it does not end with ".kml" then it must be a tile request
                 {
@@ -206,7 +206,7 @@ namespace GPSFStileserver
             catch //a path that names no tile
             {
                 context.Response.StatusCode = 404;
-                rtn = UTF8Encoding.UTF8.GetBytes("no");
+                rtn = Encoding.UTF8.GetBytes("no");
             }
             context.Response.ContentLength64 = rtn.Length;
             try
@@ -236,7 +236,7 @@ namespace GPSFStileserver
                 int order = 0;
                 foreach (DataRow dr in dirs.Select("name = '" + dir.Replace("%20", " ").Replace("'", "''") + "'"))
                 {
-                    order = System.Convert.ToInt32(dr["ord"]);
+                    order = Convert.ToInt32(dr["ord"]);
                 }
                 kml += "\n<GroundOverlay>\n";
                 kml = kml + "<drawOrder>" + (100 * (27 - z) + (99 - order)) + "</drawOrder>\n";
@@ -322,7 +322,7 @@ namespace GPSFStileserver
             dir = dir.Replace("%20", " ");
             if (!IsTilesetDir(dir))
             {
-                return System.IO.File.ReadAllBytes(appdir + "transparent.png");
+                return File.ReadAllBytes(appdir + "transparent.png");
             }
             byte[] rtn;
             int currentIDXf = 0;
@@ -341,16 +341,16 @@ namespace GPSFStileserver
             tmps = tmps + BW.ReadChar();
             tmps = tmps + BW.ReadChar();
             tmps = tmps + BW.ReadChar();
-            xmin = System.Convert.ToInt32(BW.ReadInt64());
-            ymax = System.Convert.ToInt32(BW.ReadInt64());
-            zmax = System.Convert.ToInt32(BW.ReadInt64());
+            xmin = Convert.ToInt32(BW.ReadInt64());
+            ymax = Convert.ToInt32(BW.ReadInt64());
+            zmax = Convert.ToInt32(BW.ReadInt64());
             tmplong = BW.ReadInt64();
-            IDXl = System.Convert.ToInt32(BW.ReadInt64());
+            IDXl = Convert.ToInt32(BW.ReadInt64());
             byte[] IDXb = BW.ReadBytes(8 * (IDXl + 1));
             if (zoom < zmax)
             {
                 BW.Close();
-                return System.IO.File.ReadAllBytes(appdir + "transparent.png");
+                return File.ReadAllBytes(appdir + "transparent.png");
             }
             int zfactor = 1;
             int zoomfactor = 1;
@@ -372,14 +372,14 @@ namespace GPSFStileserver
             if (zoom > zmax)
             {
                 BW.Close();
-                return System.IO.File.ReadAllBytes(appdir + "transparent.png");
+                return File.ReadAllBytes(appdir + "transparent.png");
             }
             x -= xmin;
             y -= ymax;
             if (x < 0 | y < 0)
             {
                 BW.Close();
-                return System.IO.File.ReadAllBytes(appdir + "transparent.png");
+                return File.ReadAllBytes(appdir + "transparent.png");
             }
             int[] OL = TileFileOffsetLength(zoomfactor, x, y, zfactor, IDXb, dir, IDXl);
             if (OL[2] > 0)
@@ -398,7 +398,7 @@ namespace GPSFStileserver
             else
             {
                 BW.Close();
-                return System.IO.File.ReadAllBytes(appdir + "transparent.png");
+                return File.ReadAllBytes(appdir + "transparent.png");
             }
             BW.Close();
             return rtn;
@@ -434,7 +434,7 @@ namespace GPSFStileserver
             int find_zoom = 1;
             while (find_zoom < zoom) //get current index
             {
-                tile_index += System.Convert.ToInt32(Math.Pow(max_zoom / find_zoom * 2, 2));
+                tile_index += Convert.ToInt32(Math.Pow(max_zoom / find_zoom * 2, 2));
                 find_zoom *= 2;
             }
             int maxd = 2 * max_zoom / find_zoom; //maximum tile index at current level
@@ -461,7 +461,7 @@ namespace GPSFStileserver
                         {
                             string s = find_file.ToString();
                             if (s == "0") s = "";
-                            find_length = System.Convert.ToInt32(new FileInfo(tiledir + dir + "/GPSFS" + s).Length) - find_offset;
+                            find_length = Convert.ToInt32(new FileInfo(tiledir + dir + "/GPSFS" + s).Length) - find_offset;
                         }
                     }
                 }

@@ -8,8 +8,8 @@ namespace GPSFStileserver
         {
             double tiles = Math.Pow(2, 17 - z); //tiles a side at level z
             decimal[] rtn = new decimal[2];
-            rtn[0] = System.Convert.ToDecimal(x / tiles * 360 - 180);
-            rtn[1] = System.Convert.ToDecimal(Math.Atan(Math.Sinh(Math.PI * (1 - 2 * y / tiles))) * 180 / Math.PI);
+            rtn[0] = Convert.ToDecimal(x / tiles * 360 - 180);
+            rtn[1] = Convert.ToDecimal(Math.Atan(Math.Sinh(Math.PI * (1 - 2 * y / tiles))) * 180 / Math.PI);
             return rtn;
         }
     }
