@@ -376,7 +376,7 @@ namespace GPSFStileserver
             }
             x -= xmin;
             y -= ymax;
-            if (x < 0 | y < 0)
+            if (x < 0 || y < 0)
             {
                 BW.Close();
                 return File.ReadAllBytes(appdir + "transparent.png");
@@ -438,7 +438,7 @@ namespace GPSFStileserver
                 find_zoom *= 2;
             }
             int maxd = 2 * max_zoom / find_zoom; //maximum tile index at current level
-            if (x < maxd & y < maxd)
+            if (x < maxd && y < maxd)
             {
                 tile_index += maxd * y;
                 tile_index += x;
