@@ -33,7 +33,7 @@ namespace GPSFStileserver
             InitializeComponent();
         }
 
-        private void Form1_Load(object sender, EventArgs e) //prepares the listener and the index
+        private void GPSFSts_Load(object sender, EventArgs e) //prepares the listener and the index
         {
             ThreadPool.SetMaxThreads(50, 1000);
             ThreadPool.SetMinThreads(50, 50);
@@ -70,27 +70,27 @@ namespace GPSFStileserver
         string DirectoryKML(string dir) //creates a networklink array based on directory
         {
             string kml = "";
-            BinaryReader BW = new BinaryReader(new FileStream(tiledir + dir + "/GPSFS", FileMode.Open, FileAccess.Read, FileShare.Read));
-            string tmps = "";
+            BinaryReader inIDX = new BinaryReader(new FileStream(tiledir + dir + "/GPSFS", FileMode.Open, FileAccess.Read, FileShare.Read));
+            string head = "";
             int xmin = -1;
             int ymax = -1;
             int zmax = 0;
             long tmplong = -1;
             int IDXl = -1;
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            xmin = Convert.ToInt32(BW.ReadInt64());
-            ymax = Convert.ToInt32(BW.ReadInt64());
-            zmax = Convert.ToInt32(BW.ReadInt64());
-            tmplong = BW.ReadInt64();
-            IDXl = Convert.ToInt32(BW.ReadInt64());
-            BW.Close();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            xmin = Convert.ToInt32(inIDX.ReadInt64());
+            ymax = Convert.ToInt32(inIDX.ReadInt64());
+            zmax = Convert.ToInt32(inIDX.ReadInt64());
+            tmplong = inIDX.ReadInt64();
+            IDXl = Convert.ToInt32(inIDX.ReadInt64());
+            inIDX.Close();
             int zfactor = 1;
             int total_tiles = 0;
             while (total_tiles < IDXl) //find largest zoom level so that the top tile and all 4 tile top are included in the kml array
@@ -326,30 +326,30 @@ namespace GPSFStileserver
             }
             byte[] rtn;
             int currentIDXf = 0;
-            BinaryReader BW = new BinaryReader(new FileStream(tiledir + dir + "/GPSFS", FileMode.Open, FileAccess.Read, FileShare.Read));
-            string tmps = "";
+            BinaryReader inIDX = new BinaryReader(new FileStream(tiledir + dir + "/GPSFS", FileMode.Open, FileAccess.Read, FileShare.Read));
+            string head = "";
             int xmin = -1;
             int ymax = -1;
             int zmax = 0;
             long tmplong = -1;
             int IDXl = -1;
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            tmps = tmps + BW.ReadChar();
-            xmin = Convert.ToInt32(BW.ReadInt64());
-            ymax = Convert.ToInt32(BW.ReadInt64());
-            zmax = Convert.ToInt32(BW.ReadInt64());
-            tmplong = BW.ReadInt64();
-            IDXl = Convert.ToInt32(BW.ReadInt64());
-            byte[] IDXb = BW.ReadBytes(8 * (IDXl + 1));
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            head = head + inIDX.ReadChar();
+            xmin = Convert.ToInt32(inIDX.ReadInt64());
+            ymax = Convert.ToInt32(inIDX.ReadInt64());
+            zmax = Convert.ToInt32(inIDX.ReadInt64());
+            tmplong = inIDX.ReadInt64();
+            IDXl = Convert.ToInt32(inIDX.ReadInt64());
+            byte[] IDXb = inIDX.ReadBytes(8 * (IDXl + 1));
             if (zoom < zmax)
             {
-                BW.Close();
+                inIDX.Close();
                 return File.ReadAllBytes(appdir + "transparent.png");
             }
             int zfactor = 1;
@@ -371,14 +371,14 @@ namespace GPSFStileserver
             zmax -= 1;
             if (zoom > zmax)
             {
-                BW.Close();
+                inIDX.Close();
                 return File.ReadAllBytes(appdir + "transparent.png");
             }
             x -= xmin;
             y -= ymax;
             if (x < 0 || y < 0)
             {
-                BW.Close();
+                inIDX.Close();
                 return File.ReadAllBytes(appdir + "transparent.png");
             }
             int[] OL = TileFileOffsetLength(zoomfactor, x, y, zfactor, IDXb, dir, IDXl);
@@ -387,20 +387,20 @@ namespace GPSFStileserver
                 if (currentIDXf != OL[0])
                 {
                     currentIDXf = OL[0];
-                    BW.Close();
+                    inIDX.Close();
                     string s = currentIDXf.ToString();
                     if (s == "0") s = "";
-                    BW = new BinaryReader(new FileStream(tiledir + dir + "/GPSFS" + s, FileMode.Open, FileAccess.Read, FileShare.Read));
+                    inIDX = new BinaryReader(new FileStream(tiledir + dir + "/GPSFS" + s, FileMode.Open, FileAccess.Read, FileShare.Read));
                 }
-                BW.BaseStream.Position = OL[1];
-                rtn = BW.ReadBytes(OL[2]);
+                inIDX.BaseStream.Position = OL[1];
+                rtn = inIDX.ReadBytes(OL[2]);
             }
             else
             {
-                BW.Close();
+                inIDX.Close();
                 return File.ReadAllBytes(appdir + "transparent.png");
             }
-            BW.Close();
+            inIDX.Close();
             return rtn;
         }
 
@@ -415,12 +415,12 @@ namespace GPSFStileserver
         {
             int rtn = 0;
             int index = 1;
-            int tmpi = 2;
+            int side = 2;
             while (index <= top_dir)
             {
-                rtn += tmpi * tmpi;
+                rtn += side * side;
                 index *= 2;
-                tmpi *= 2;
+                side *= 2;
             }
             return rtn;
         }
@@ -448,14 +448,14 @@ namespace GPSFStileserver
                     find_offset = BitConverter.ToInt32(IDXba, tile_index * 8 + 4);
                     if (find_offset >= 0)
                     {
-                        int tmpi = BitConverter.ToInt32(IDXba, (tile_index + 1) * 8 + 4);
-                        if (tmpi > 0)
+                        int next_offset = BitConverter.ToInt32(IDXba, (tile_index + 1) * 8 + 4);
+                        if (next_offset > 0)
                         {
-                            find_length = tmpi - find_offset;
+                            find_length = next_offset - find_offset;
                         }
                         else if (BitConverter.ToInt32(IDXba, (tile_index + 1) * 8 + 4) < 0)
                         {
-                            find_length = tmpi * -1;
+                            find_length = next_offset * -1;
                         }
                         else
                         {
@@ -551,7 +551,7 @@ namespace GPSFStileserver
             this.Controls.Add(this.StartServer);
             this.Name = "GPSFSts";
             this.Text = "GPSFStileserver 0.2a";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.GPSFSts_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 
