@@ -546,8 +546,8 @@ namespace GPSFStileserver
 		int[] TileFileOffsetLength(int zoom,int x,int y,int max_zoom,byte[] IDXba,string dir,int max_size)
 		{
 			int offset=0;
+			int tilefile=-1;
 			int tileoffset=-1;
-			int tilesize=-1;
 			int TilelengthX=0;
 			
 			//which directory to pull the file from
@@ -569,19 +569,19 @@ namespace GPSFStileserver
 				if (offset<max_size)
 				{
 					//make sure the tile exists at this zoom (might not, if the metro area is small)
-					tileoffset=BitConverter.ToInt32(IDXba,offset*8);
+					tilefile=BitConverter.ToInt32(IDXba,offset*8);
 					
 					//the next number in the Idx
-					tilesize=BitConverter.ToInt32(IDXba,offset*8+4);
+					tileoffset=BitConverter.ToInt32(IDXba,offset*8+4);
 					
-					if (tilesize>=0)
+					if (tileoffset>=0)
 					{
 						//grab the offset of the next tile (or the footer)
 						int next_offset=BitConverter.ToInt32(IDXba,(offset+1)*8+4);
 						
 						if (next_offset>0)
 						{
-							TilelengthX=next_offset-tilesize;
+							TilelengthX=next_offset-tileoffset;
 						}
 						else if (BitConverter.ToInt32(IDXba,(offset+1)*8+4)<0)
 						{
@@ -590,17 +590,17 @@ namespace GPSFStileserver
 						else
 						{
 							//this is the last tile, make sure to grab the footer
-							string name=Convert.ToString(tileoffset);
+							string name=Convert.ToString(tilefile);
 							if (name=="0") name="";
-							TilelengthX=Convert.ToInt32(new FileInfo(tiledir+dir+"/GPSFS"+name).Length)-tilesize;
+							TilelengthX=Convert.ToInt32(new FileInfo(tiledir+dir+"/GPSFS"+name).Length)-tileoffset;
 						}
 					}
 				}
 			}
 			
 			int[] retme=new int[3];
-			retme[0]=tileoffset;
-			retme[1]=tilesize;
+			retme[0]=tilefile;
+			retme[1]=tileoffset;
 			retme[2]=TilelengthX;
 			
 			return retme;
